@@ -38,8 +38,8 @@ public class Plugin : BaseUnityPlugin
         string myAssembliesPath = Assembly.GetExecutingAssembly().Location;
         string myAssembliesFolder = System.IO.Path.GetDirectoryName(myAssembliesPath);
         // The bundle is expected next to the plugin DLL under the name "clothingui".
-        var assetImg = AssetBundle.LoadFromFile(System.IO.Path.Combine(myAssembliesFolder, "clothingui"));
-        _slotSprite = assetImg.LoadAsset<Sprite>("clothes-slot.png");
+        var assetBundle = AssetBundle.LoadFromFile(System.IO.Path.Combine(myAssembliesFolder, "clothingui"));
+        _slotSprite = assetBundle.LoadAsset<Sprite>("clothes-slot.png");
     }
 
     private void OnFocusChanged(IUIDialogue from, IUIDialogue to)
@@ -112,8 +112,8 @@ public class Plugin : BaseUnityPlugin
         eyeShapeSlot.selectableButton = slot.selectableButton;
         eyeShapeSlot.equipSlot = Skins.EquipSlot.eyes;
 
-        FieldInfo playerEqInfo = typeof(PlayerEquipmentUI).GetField("_spawnGameData", PrivateFlags);
-        var spawnGameData = (PlayerSpawnGameData) playerEqInfo.GetValue(_playerEquipmentUI);
+        FieldInfo spawnGameDataField = typeof(PlayerEquipmentUI).GetField("_spawnGameData", PrivateFlags);
+        var spawnGameData = (PlayerSpawnGameData) spawnGameDataField.GetValue(_playerEquipmentUI);
 
         eyeShapeSlot.SetData(spawnGameData.eyeShapeItems);
 
@@ -139,21 +139,21 @@ public class Plugin : BaseUnityPlugin
     /// </summary>
     private void CopyWorldAndPlayer(PlayerVisualsSlotUI eyeSlot, PlayerVisualsSlotUI uiSlot)
     {
-        System.Type eyeSlotType = typeof(PlayerBehaviour);
-        PropertyInfo worldProperty = eyeSlotType.GetProperty("world", PrivateFlags);
-        PropertyInfo playerProperty = eyeSlotType.GetProperty("player", PrivateFlags);
+        System.Type playerBehaviourType = typeof(PlayerBehaviour);
+        PropertyInfo worldProperty = playerBehaviourType.GetProperty("world", PrivateFlags);
+        PropertyInfo playerProperty = playerBehaviourType.GetProperty("player", PrivateFlags);
 
         var world = (GGECS.ECSWorld)worldProperty.GetValue(eyeSlot);
         var player = (GGECS.ECSEntity)playerProperty.GetValue(eyeSlot);
 
         var pbSystem = GameUniverse.persistentWorld.world.GetSystem<PlayerBehaviourSystem>();
         System.Type pbType = typeof(PlayerBehaviourSystem);
-        var playerBehaviours = pbType.GetField("_playerBehaviours", PrivateFlags);
-        PlayerBehaviour [] oldBehaviors = (PlayerBehaviour[]) playerBehaviours.GetValue(pbSystem);
+        var playerBehavioursField = pbType.GetField("_playerBehaviours", PrivateFlags);
+        PlayerBehaviour [] oldBehaviors = (PlayerBehaviour[]) playerBehavioursField.GetValue(pbSystem);
         // Builds a new array with the slot at the end, then writes it back into the system's
         // private field.
         PlayerBehaviour [] behaviors = oldBehaviors.Append(uiSlot).ToArray();
-        playerBehaviours.SetValue(pbSystem, behaviors);
+        playerBehavioursField.SetValue(pbSystem, behaviors);
 
         uiSlot.PlayerStart(world, player);
     }
@@ -163,12 +163,12 @@ public class Plugin : BaseUnityPlugin
         if (_slotUI == null)
             return;
         
-        var getItemPanelMethodInfo = typeof(PlayerEquipmentUI).GetMethod("OpenVisualItemPanel", PrivateFlags);
-        if (getItemPanelMethodInfo == null)
+        var openVisualItemPanelMethod = typeof(PlayerEquipmentUI).GetMethod("OpenVisualItemPanel", PrivateFlags);
+        if (openVisualItemPanelMethod == null)
             return;
         
         // Opens the game's own visual item panel for this slot; the first argument is passed as
         // false.
-        getItemPanelMethodInfo.Invoke(_playerEquipmentUI, [false, _slotUI]);
+        openVisualItemPanelMethod.Invoke(_playerEquipmentUI, [false, _slotUI]);
     }
 }
