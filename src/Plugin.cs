@@ -82,10 +82,8 @@ public class Plugin : BaseUnityPlugin
 
     private PlayerVisualsSlotUI GetEyeSlot(PlayerEquipmentUI equipmentUi)
     {
-        System.Type type = typeof(PlayerEquipmentUI);
-        FieldInfo eyeVisualSlotField = type.GetField("_eyeVisualSlot", PrivateFlags);
-        object val = eyeVisualSlotField?.GetValue(equipmentUi);
-        return val as PlayerVisualsSlotUI;
+        FieldInfo eyeVisualSlotField = typeof(PlayerEquipmentUI).GetField("_eyeVisualSlot", PrivateFlags);
+        return eyeVisualSlotField?.GetValue(equipmentUi) as PlayerVisualsSlotUI;
     }
 
     /// <summary>
@@ -147,8 +145,7 @@ public class Plugin : BaseUnityPlugin
         var player = (GGECS.ECSEntity)playerProperty.GetValue(eyeSlot);
 
         var pbSystem = GameUniverse.persistentWorld.world.GetSystem<PlayerBehaviourSystem>();
-        System.Type pbType = typeof(PlayerBehaviourSystem);
-        var playerBehavioursField = pbType.GetField("_playerBehaviours", PrivateFlags);
+        var playerBehavioursField = typeof(PlayerBehaviourSystem).GetField("_playerBehaviours", PrivateFlags);
         PlayerBehaviour [] oldBehaviors = (PlayerBehaviour[]) playerBehavioursField.GetValue(pbSystem);
         // Builds a new array with the slot at the end, then writes it back into the system's
         // private field.
